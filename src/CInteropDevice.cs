@@ -26,7 +26,9 @@ public partial class CInteropDevice : IDisposable
         // ANSI bytes first.
         IntPtr p = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(s);
         sbyte* cp = (sbyte*)p.ToPointer();
-        return m_NativeDevice->ReceiveProgramDump(cp); 
+        int read = m_NativeDevice->ReceiveProgramDump(cp);
+        Marshal.FreeHGlobal(p);
+        return read;
     }
 
     public unsafe bool IsConnectedToHardware()

@@ -19,7 +19,7 @@ public unsafe struct CNativeDevice
     void Send(params byte[] message)
     {
         var port = (System.IO.Stream)GCHandle.FromIntPtr((IntPtr)m_Handle).Target;
-        port.Write(message, 0, message.Length);
+        port.Write(message);
         port.Flush();
     }
 
@@ -29,7 +29,7 @@ public unsafe struct CNativeDevice
         Send(0xF0, 0x7D, 0x01, 0xF7);
     }
 
-    // The hardware's answer tells that it is there.
+    // The answer shows the hardware is there.
     public void GetCurrentPatch()
     {
         RequestForegroundPatch();
