@@ -24,7 +24,7 @@ public partial class CInteropDevice : IDisposable
     {
         // The native side reads 8-bit characters, so the string is copied to unmanaged memory as
         // ANSI bytes first.
-        IntPtr p = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(s);
+        IntPtr p = Marshal.StringToHGlobalAnsi(s);
         sbyte* cp = (sbyte*)p.ToPointer();
         int read = m_NativeDevice->ReceiveProgramDump(cp);
         Marshal.FreeHGlobal(p);
