@@ -33,7 +33,7 @@ public partial class CInteropDevice : IDisposable
 
     public unsafe bool IsConnectedToHardware()
     {
-        CNativeDevice* dev = (m_NativeDevice);
+        CNativeDevice* dev = m_NativeDevice;
         if (dev != null)
             return dev->IsConnectedToHardware();
 
@@ -42,7 +42,7 @@ public partial class CInteropDevice : IDisposable
 
     public unsafe bool CanWriteToFlash()
     {
-        CNativeDevice* dev = (m_NativeDevice);
+        CNativeDevice* dev = m_NativeDevice;
         if (dev != null)
             return dev->IsConnectedToHardware();
 
@@ -58,21 +58,21 @@ public partial class CInteropDevice : IDisposable
     public unsafe void RequestForegroundPatch()
     {
         // When no native device exists, the request is silently skipped rather than throwing.
-        CNativeDevice* dev = (m_NativeDevice);
+        CNativeDevice* dev = m_NativeDevice;
         if (dev != null)
             dev->RequestForegroundPatch();
     }
 
     public unsafe void RequestSpecificPatch(int bank, int prog)
     {
-        CNativeDevice* dev = (m_NativeDevice);
+        CNativeDevice* dev = m_NativeDevice;
         if (dev != null)
             dev->RequestSpecificPatch(bank, prog);
     }
 
     public unsafe void SelectPatch(int bank, int patch)
     {
-        CNativeDevice* dev = (m_NativeDevice);
+        CNativeDevice* dev = m_NativeDevice;
         if (dev != null)
             dev->SelectPatch(bank, patch);
     }
